@@ -1,5 +1,6 @@
 using System;
 using System.Net;
+using Mivanix.Service_Data;
 
 namespace Mivanix.EslControl
 {

@@ -73,6 +73,19 @@ namespace Mivanix.EslControl
             get { return (ColumnHeaderEx)columnList.GetByIndex(index); }
         }
         private readonly SortedList columnList = new SortedList();
+        // The ListView's own columns, the ones it lays out and draws. Under Mono the base
+        // collection keeps a list of its own, so every change goes to the owner's.
+        private readonly ListView owner;
+
+        new public int Count
+        {
+            get { return owner.Columns.Count; }
+        }
+
+        public override ColumnHeader this[string key]
+        {
+            get { return owner.Columns[key]; }
+        }
 
         [SuppressMessage("Microsoft.Reliability", "CA2000:DisposeObjectsBeforeLosingScope")]
         public ContextMenu ContextMenu { get; } = null;
@@ -83,6 +96,7 @@ namespace Mivanix.EslControl
         : base(owner)
         {
             ContextMenu = new ContextMenu();
+            this.owner = owner;
         }
 
         [SuppressMessage("Microsoft.Reliability", "CA2000:DisposeObjectsBeforeLosingScope")]
@@ -105,7 +119,7 @@ namespace Mivanix.EslControl
 
         public int Add(ColumnHeaderEx column)
         {
-            int result = base.Add(column);
+            int result = owner.Columns.Add(column);
             // Adding the same ColumnHeaderEx twice throws here because of the duplicate ColumnID,
             // after the base collection has already accepted it.
             columnList.Add(column.ColumnID, column);
@@ -127,7 +141,7 @@ namespace Mivanix.EslControl
         /// </summary>
         public void Remove(ColumnHeader column)
         {
-            base.Remove(column);
+            owner.Columns.Remove(column);
             columnList.Remove(((ColumnHeaderEx)column).ColumnID);
             ContextMenu.MenuItems.Remove(((ColumnHeaderEx)column).ColumnMenuItem);
         }
@@ -140,7 +154,7 @@ namespace Mivanix.EslControl
         
         public void Clear()
         {
-            base.Clear();
+            owner.Columns.Clear();
             columnList.Clear();
             ContextMenu.MenuItems.Clear();
         }

@@ -6,6 +6,7 @@ using System.Drawing;
 using System.IO.Ports;
 using System.Threading;
 using System.Windows.Forms;
+using Mivanix.Service_Data;
 
 namespace Mivanix.EslControl
 {

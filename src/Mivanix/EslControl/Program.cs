@@ -22,6 +22,8 @@ namespace Mivanix.EslControl
             // such as DiscoverThread.
             currentDomain.UnhandledException += new UnhandledExceptionEventHandler(GlobalUnhandledExceptionHandler);
             Application.ThreadException += GlobalThreadExceptionHandler;
+            // The first argument is an address range to scan, e.g. "10.4.0.70-80", or one address.
+            if (args.Length > 0) EBSDiscovery.SubnetMask = args[0];
 
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
