@@ -121,7 +121,7 @@ namespace Mivanix.EslControl
         {
             int result = owner.Columns.Add(column);
             // Adding the same ColumnHeaderEx twice throws here because of the duplicate ColumnID,
-            // after the base collection has already accepted it.
+            // after the ListView has already accepted it.
             columnList.Add(column.ColumnID, column);
             ContextMenu.MenuItems.Add(column.ColumnMenuItem);
             return result;
