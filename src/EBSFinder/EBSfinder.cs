@@ -33,8 +33,8 @@ namespace EBSfinder
     /// </summary>
     public static class EBSfinder
     {
-        public const int DiscoveryPort = 1002;
-        public const string Request = "EBS-DISCOVER";
+        const int DiscoveryPort = 1002;
+        const string Request = "EBS-DISCOVER";
         const int AnswerTime = 1000;
 
         /// <summary>

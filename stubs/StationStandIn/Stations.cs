@@ -32,6 +32,7 @@ namespace StationStandIn
 
         readonly List<Station> stations = new List<Station>();
         readonly List<UdpClient> sockets = new List<UdpClient>();
+        UdpClient mdns;
 
         /// <summary>
         /// One station a line, fields split by ';', an empty field not given:
@@ -53,7 +54,7 @@ namespace StationStandIn
 
         public void Start()
         {
-            UdpClient mdns = new UdpClient();
+            mdns = new UdpClient();
             mdns.Client.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
             mdns.Client.Bind(new IPEndPoint(IPAddress.Any, 5353));
             mdns.JoinMulticastGroup(MdnsGroup);
@@ -130,7 +131,7 @@ namespace StationStandIn
                 response.AdditionalRecords.Add(new IPAddressResourceRecord(target, s.Ip, ttl));
             }
             byte[] answer = response.ToArray();
-            sockets[0].Send(answer, answer.Length, from);
+            mdns.Send(answer, answer.Length, from);
         }
 
         public void Dispose()

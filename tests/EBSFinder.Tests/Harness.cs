@@ -65,9 +65,7 @@ namespace EBSFinder.Tests
 
         public static T Field<T>(object owner, string name)
         {
-            Type type = owner as Type ?? owner.GetType();
-            return (T)type.GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static)
-                .GetValue(owner is Type ? null : owner);
+            return (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
         }
 
         public static object Call(Type type, object owner, string name, params object[] args)

@@ -11,7 +11,7 @@ namespace EBSFinder.Tests
     /// <summary>
     /// The window with its station list, filled by discovery from the base-station stand-in.
     /// </summary>
-    public class MainFormTests
+    public class MainFormTests : IDisposable
     {
         readonly MainForm form;
         readonly ListViewEx list;
@@ -21,6 +21,11 @@ namespace EBSFinder.Tests
             EBSDiscovery.SubnetMask = null;
             form = Harness.OpenForm();
             list = Harness.Field<ListViewEx>(form, "lvBaseStations");
+        }
+
+        public void Dispose()
+        {
+            Harness.CloseForm(form);
         }
 
         [Fact]
@@ -36,7 +41,6 @@ namespace EBSFinder.Tests
             form.Close();
             Assert.False(refresh.IsAlive);
             Assert.Throws<ObjectDisposedException>(() => EBSDiscovery.Start());
-            Harness.CloseForm(form);
         }
 
         [Fact]
@@ -56,7 +60,6 @@ namespace EBSFinder.Tests
 
             Harness.StartStandIn();
             Assert.True(Harness.Until(() => list.Items.Count == 5));
-            Harness.CloseForm(form);
         }
 
         [Fact]
@@ -74,7 +77,6 @@ namespace EBSFinder.Tests
             sorter.SortColumn = 5;
             Assert.Equal(0, sorter.Compare(new ListViewItem("short"), list.Items[0]));
             Assert.Equal(0, sorter.Compare(list.Items[0], new ListViewItem("short")));
-            Harness.CloseForm(form);
         }
 
         [Fact]
@@ -93,7 +95,6 @@ namespace EBSFinder.Tests
             items[2].PerformClick();
             Assert.True(items[2].Checked);
             Assert.Equal(width, port.Width);
-            Harness.CloseForm(form);
         }
 
         [Fact]
@@ -102,7 +103,6 @@ namespace EBSFinder.Tests
             Assert.True(Harness.Until(() => list.Items["001234001770"] != null && list.Items["001234000FA0"] != null));
             Assert.Equal(new[] { "https://merged.local:8443", "https://10.77.2.15:8443" }, RightClick("001234001770"));
             Assert.Equal(new[] { "http://10.77.2.13" }, RightClick("001234000FA0"));
-            Harness.CloseForm(form);
         }
 
         string[] RightClick(string row)
