@@ -143,9 +143,9 @@ namespace StationStandIn
 
         static void Main(string[] args)
         {
-            Stations stations = new Stations(args.Length > 0 ? args[0] : "stations.txt");
-            stations.Start();
-            Console.WriteLine("Answering for the stations in " + (args.Length > 0 ? args[0] : "stations.txt"));
+            string file = args.Length > 0 ? args[0] : "stations.txt";
+            new Stations(file).Start();
+            Console.WriteLine("Answering for the stations in " + file);
             Thread.Sleep(Timeout.Infinite);
         }
     }
