@@ -11,7 +11,8 @@ namespace EBSFinder.Tests
     public class DiscoveryTests
     {
         const string ZeroconfOnly = "00:12:34:00:01:F4", Ibu5 = "00:12:34:00:03:E8", Ibu = "00:12:34:00:0F:A0",
-            AppCard = "00:12:34:00:13:88", Merged = "00:12:34:00:17:70", IbmBehindRouter = "00:12:34:00:1B:58";
+            AppCard = "00:12:34:00:13:88", Merged = "00:12:34:00:17:70", IbmBehindRouter = "00:12:34:00:1B:58",
+            BareModel = "00:12:34:00:1F:40";
 
         public DiscoveryTests()
         {
@@ -41,14 +42,20 @@ namespace EBSFinder.Tests
             Assert.Equal(EslBaseStationVariant.IBU5, station.Variant); // model "EBS-50 4.2"
             Assert.Equal("4.2", station.Version);
             Assert.Equal(0, station.Port); // "https" does not parse
+
+            BasestationInfo bare = Harness.WaitFor(BareModel); // model "EBS-50" with no version after it
+            Assert.Equal(EslBaseStationVariant.IBU5, bare.Variant);
+            Assert.Equal("", bare.Version);
+            // The last record's mac "zz" does not parse; later ticks still come.
+            Assert.NotNull(Harness.WaitFor(ZeroconfOnly, b => b != station));
         }
 
         [Fact]
         public void EbsDiscoveryFollowsTheRulesAndMergesWithZeroconf()
         {
             BasestationInfo first = Harness.WaitFor(Ibu5);
-            Assert.Equal(1002, first.Port); // kept on first sight
-            Assert.Equal(0, first.DataPort);
+            Assert.Equal(443, first.Port); // reported 1002, from first sight on
+            Assert.Equal(1002, first.DataPort);
             Assert.Equal("000500", first.Serial); // 0x3E8 = 1000, halved for IBU5
             Assert.Equal("IBG5.0", first.Version);
             Assert.Equal("0001", first.LanId);

@@ -46,26 +46,26 @@ namespace EBSFinder.Tests
         [Fact]
         public void ListFollowsDiscoveredListAndRefreshEmptiesIt()
         {
-            Assert.True(Harness.Until(() => list.Items.Count == 5));
+            Assert.True(Harness.Until(() => list.Items.Count == 6));
             Harness.StopStandIn();
             Harness.Until(() => false, 3); // a tick under way ends
 
             lock (EBSDiscovery.DiscoveredList)
                 EBSDiscovery.DiscoveredList.Remove(new Mivanix.Service_Data.MAC_Address("001234001388").Int64);
             Assert.True(Harness.Until(() => list.Items["001234001388"] == null));
-            Assert.Equal(4, list.Items.Count);
+            Assert.Equal(5, list.Items.Count);
 
             Harness.Field<Button>(form, "ReloadButton").PerformClick();
             Assert.True(Harness.Until(() => list.Items.Count == 0));
 
             Harness.StartStandIn();
-            Assert.True(Harness.Until(() => list.Items.Count == 5));
+            Assert.True(Harness.Until(() => list.Items.Count == 6));
         }
 
         [Fact]
         public void ColumnClickSortsAndASecondClickReverses()
         {
-            Assert.True(Harness.Until(() => list.Items.Count == 5));
+            Assert.True(Harness.Until(() => list.Items.Count == 6));
             Harness.Call(typeof(ListView), list, "OnColumnClick", new ColumnClickEventArgs(0));
             string[] names = Harness.Column(list, 0).ToArray();
             Assert.Equal(names.OrderBy(n => n, StringComparer.CurrentCultureIgnoreCase), names);
@@ -103,6 +103,15 @@ namespace EBSFinder.Tests
             Assert.True(Harness.Until(() => list.Items["001234001770"] != null && list.Items["001234000FA0"] != null));
             Assert.Equal(new[] { "https://merged.local:8443", "https://10.77.2.15:8443" }, RightClick("001234001770"));
             Assert.Equal(new[] { "http://10.77.2.13" }, RightClick("001234000FA0"));
+
+            // Right after Reload, before the refresh sweeps the rows, a row's station is gone.
+            lock (EBSDiscovery.DiscoveredList)
+            {
+                Harness.Field<Button>(form, "ReloadButton").PerformClick();
+                Assert.Null(RightClick("001234000FA0"));
+                Rectangle bounds = list.Items["001234000FA0"].Bounds;
+                Harness.Call(typeof(Control), list, "OnMouseDoubleClick", new MouseEventArgs(MouseButtons.Left, 2, bounds.X + 5, bounds.Y + 3, 0));
+            }
         }
 
         string[] RightClick(string row)
@@ -111,7 +120,7 @@ namespace EBSFinder.Tests
             item.Selected = true;
             Rectangle bounds = item.Bounds;
             Harness.Call(typeof(Control), list, "OnMouseClick", new MouseEventArgs(MouseButtons.Right, 1, bounds.X + 5, bounds.Y + 3, 0));
-            return list.ContextMenu.MenuItems.Cast<MenuItem>().Select(m => m.Text).ToArray();
+            return list.ContextMenu?.MenuItems.Cast<MenuItem>().Select(m => m.Text).ToArray();
         }
     }
 }

@@ -82,9 +82,6 @@ namespace Mivanix.EslControl
             } catch ( Exception e )
             {
                 Trace.WriteLine(e.Message);
-                // Disposing here ends all later ticks, vendor discovery included; the vendor
-                // search below still runs once for this tick.
-                ServiceBrowserCheck.Dispose();
             }
 
             //
@@ -171,44 +168,35 @@ namespace Mivanix.EslControl
 
                         lock (DiscoveredList)
                         {
-                            if (DiscoveredList.ContainsKey(ebs.Mac.Int64))
+                            // A zeroconf record already stored keeps its name and its
+                            // FromZeroConf flag when the vendor record replaces it.
+                            if (DiscoveredList.ContainsKey(ebs.Mac.Int64) && DiscoveredList[ebs.Mac.Int64].FromZeroConf) // if the zeroconf discovery saw it first, gather some information from it since ebs discovery does not produce this information
                             {
-                                // A zeroconf record already stored keeps its name and its
-                                // FromZeroConf flag when the vendor record replaces it.
-                                if (DiscoveredList[ebs.Mac.Int64].FromZeroConf) // if the zeroconf discovery saw it first, gather some information from it since ebs discovery does not produce this information
-                                {
-                                    BaseStation.FromZeroConf = true;
-                                    BaseStation.Name = DiscoveredList[ebs.Mac.Int64].Name;
-                                }
-                                // A reported port of 1002 or 0 is not used as the web port. The
-                                // web port comes from the zeroconf record, or is 443 for IBU5 and
-                                // 80 otherwise, and DataPort records 1002. This happens only for a
-                                // device already in the list; a new device keeps the reported port
-                                // with DataPort 0.
-                                if (BaseStation.Port == 1002)
-                                {
-                                    if ( BaseStation.FromZeroConf )
-                                        BaseStation.Port = DiscoveredList[ebs.Mac.Int64].Port;
-                                    else
-                                        BaseStation.Port = (ushort)(BaseStation.Variant == EslBaseStationVariant.IBU5 ? 443 : 80);
-                                    BaseStation.DataPort = 1002; // we want to use the ebsdiscovery port, just remember the ports
-                                } else if ( BaseStation.Port == 0 )
-                                {
-                                    if ( BaseStation.FromZeroConf)
-                                        BaseStation.Port = DiscoveredList[ebs.Mac.Int64].Port;
-                                    else
-                                        BaseStation.Port = (ushort)(BaseStation.Variant == EslBaseStationVariant.IBU5 ? 443 : 80);
-                                    BaseStation.DataPort = 1002; // we want to use the ebsdiscovery port, just remember the ports
-                                }
-                                // Every tick replaces the stored record, so LastPoll is refreshed
-                                // and every field except Name and FromZeroConf comes from vendor
-                                // discovery.
-                                DiscoveredList[ebs.Mac.Int64] = BaseStation;
+                                BaseStation.FromZeroConf = true;
+                                BaseStation.Name = DiscoveredList[ebs.Mac.Int64].Name;
                             }
-                            else
+                            // A reported port of 1002 or 0 is not used as the web port. The
+                            // web port comes from the zeroconf record, or is 443 for IBU5 and
+                            // 80 otherwise, and DataPort records 1002.
+                            if (BaseStation.Port == 1002)
                             {
-                                DiscoveredList.Add(ebs.Mac.Int64, BaseStation);
+                                if ( BaseStation.FromZeroConf )
+                                    BaseStation.Port = DiscoveredList[ebs.Mac.Int64].Port;
+                                else
+                                    BaseStation.Port = (ushort)(BaseStation.Variant == EslBaseStationVariant.IBU5 ? 443 : 80);
+                                BaseStation.DataPort = 1002; // we want to use the ebsdiscovery port, just remember the ports
+                            } else if ( BaseStation.Port == 0 )
+                            {
+                                if ( BaseStation.FromZeroConf)
+                                    BaseStation.Port = DiscoveredList[ebs.Mac.Int64].Port;
+                                else
+                                    BaseStation.Port = (ushort)(BaseStation.Variant == EslBaseStationVariant.IBU5 ? 443 : 80);
+                                BaseStation.DataPort = 1002; // we want to use the ebsdiscovery port, just remember the ports
                             }
+                            // Every tick adds or replaces the stored record, so LastPoll is refreshed
+                            // and every field except Name and FromZeroConf comes from vendor
+                            // discovery.
+                            DiscoveredList[ebs.Mac.Int64] = BaseStation;
                         }
 
                     } catch (Exception e )
@@ -278,7 +266,7 @@ namespace Mivanix.EslControl
                                 {
                                     variant = EslBaseStationVariant.IBU5;
                                     if (version == null)
-                                        version = value.Substring(value.IndexOf("EBS-50") + 7);
+                                        version = value.Substring(Math.Min(value.Length, value.IndexOf("EBS-50") + 7));
                                 }
                                 else if ( value.IndexOf("EBS") >= 0 ) // ignore EBS-Finder model 2nd time around, we already have this information
                                 {

@@ -54,12 +54,12 @@ namespace Mivanix.EslControl
             }
         }
 
-        protected override void OnNotifyMessage(Message m)
+        protected override void WndProc(ref Message m)
         {
             //Filter out the WM_ERASEBKGND message
             if (m.Msg != 0x14)
             {
-                base.OnNotifyMessage(m);
+                base.WndProc(ref m);
             }
         }
     }

@@ -464,6 +464,8 @@ namespace Mivanix.EslControl
         private void lvBaseStations_DoubleMouseClick(object sender, System.Windows.Forms.MouseEventArgs e)
         {
             BasestationInfo bsi = SelectedBaseStation();
+            if (bsi == null)
+                return;
             string url;
 
             // BLE stations are opened by Name + ".local" over https, with the port left out when
@@ -500,7 +502,7 @@ namespace Mivanix.EslControl
         {
             // Empties the list. The next refresh then removes every row until discovery reports
             // the stations again.
-            EBSDiscovery.DiscoveredList.Clear();
+            EBSDiscovery.Reset();
             UpdateList();
         }
 
@@ -541,6 +543,8 @@ namespace Mivanix.EslControl
 
 
                     BasestationInfo bsi = SelectedBaseStation();
+                    if (bsi == null)
+                        return;
                     string url = null;
                     string url1 = null;
 
