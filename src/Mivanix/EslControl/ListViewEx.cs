@@ -18,8 +18,6 @@ namespace Mivanix.EslControl
         public ListViewEx()
         {
             SetStyle(ControlStyles.AllPaintingInWmPaint | ControlStyles.OptimizedDoubleBuffer, true);
-            // Without this flag OnNotifyMessage is never called.
-            SetStyle(ControlStyles.EnableNotifyMessage, true);
             Columns = new ColumnHeaderCollectionEx(this);
             ContextMenu = Columns.ContextMenu;
 
