@@ -37,7 +37,7 @@ namespace Mivanix.EslControl
         {
             if (ServiceBrowserCheck == null)
                 ServiceBrowserCheck = new Timer(new TimerCallback(ServiceBrowserCheckTimer), null, 1000, 5000);
-            else ServiceBrowserCheck?.Change(1000, 5000); // every five seconds to poll ebs discovery
+            else ServiceBrowserCheck.Change(1000, 5000); // every five seconds to poll ebs discovery
         }
 
         /// <summary>

@@ -231,8 +231,7 @@ namespace Mivanix.EslControl
             base.Text = str;
             Width = width;
             TextAlign = textAlign;
-            int id = AutoColumnID++;
-            ColumnID = id;
+            ColumnID = AutoColumnID++;
             OriginalWidth = Width;
             ColumnMenuItem = new MenuItem(Text, new EventHandler(MenuItemClick)) { Checked = true };
         }

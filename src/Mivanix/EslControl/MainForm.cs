@@ -217,7 +217,7 @@ namespace Mivanix.EslControl
             {
                 if (colItem.Name != null)
                 {
-                    ColumnHeader ch = lvBaseStations.Columns.Add(colItem.Name, colItem.Width, colItem.Alignment);
+                    lvBaseStations.Columns.Add(colItem.Name, colItem.Width, colItem.Alignment);
                 }
             }
             SetUIStrings();
@@ -355,7 +355,6 @@ namespace Mivanix.EslControl
                     foreach (EBS_COLUMN col in ColumnProperty.Keys)
                     {
                         string str = null;
-                        string n = col.ToString();
 
                         switch (col)
                         {
@@ -426,7 +425,7 @@ namespace Mivanix.EslControl
         /// </summary>
         private void lvSelectedIndexChanged(object sender, EventArgs e)
         {
-            BasestationInfo bsi = SelectedBaseStation();
+            SelectedBaseStation();
         }
 
         /// <summary>
