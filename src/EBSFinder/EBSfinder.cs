@@ -33,7 +33,7 @@ namespace EBSfinder
     /// </summary>
     public static class EBSfinder
     {
-        const int DiscoveryPort = 1002;
+        public const int DiscoveryPort = 1002;
         const string Request = "EBS-DISCOVER";
         const int AnswerTime = 1000;
 

@@ -178,20 +178,20 @@ namespace Mivanix.EslControl
                             // A reported port of 1002 or 0 is not used as the web port. The
                             // web port comes from the zeroconf record, or is 443 for IBU5 and
                             // 80 otherwise, and DataPort records 1002.
-                            if (BaseStation.Port == 1002)
+                            if (BaseStation.Port == EBSfinder.EBSfinder.DiscoveryPort)
                             {
                                 if ( BaseStation.FromZeroConf )
                                     BaseStation.Port = DiscoveredList[ebs.Mac.Int64].Port;
                                 else
                                     BaseStation.Port = (ushort)(BaseStation.Variant == EslBaseStationVariant.IBU5 ? 443 : 80);
-                                BaseStation.DataPort = 1002; // we want to use the ebsdiscovery port, just remember the ports
+                                BaseStation.DataPort = EBSfinder.EBSfinder.DiscoveryPort; // we want to use the ebsdiscovery port, just remember the ports
                             } else if ( BaseStation.Port == 0 )
                             {
                                 if ( BaseStation.FromZeroConf)
                                     BaseStation.Port = DiscoveredList[ebs.Mac.Int64].Port;
                                 else
                                     BaseStation.Port = (ushort)(BaseStation.Variant == EslBaseStationVariant.IBU5 ? 443 : 80);
-                                BaseStation.DataPort = 1002; // we want to use the ebsdiscovery port, just remember the ports
+                                BaseStation.DataPort = EBSfinder.EBSfinder.DiscoveryPort; // we want to use the ebsdiscovery port, just remember the ports
                             }
                             // Every tick adds or replaces the stored record, so LastPoll is refreshed
                             // and every field except Name and FromZeroConf comes from vendor

@@ -414,8 +414,7 @@ namespace Mivanix.EslControl
             }
             newLvi.SubItems.AddRange(arr);
 
-            // Index 3 is EBS_COLUMN.MAC.
-            if (ebs.MAC != null) newLvi.SubItems[3].Text = ebs.MAC.ToHex48String();
+            if (ebs.MAC != null) newLvi.SubItems[(int)EBS_COLUMN.MAC].Text = ebs.MAC.ToHex48String();
             newLvi.Tag = ebs;
             return newLvi;
         }
@@ -549,8 +548,8 @@ namespace Mivanix.EslControl
 
                     if (bsi.Variant == EslBaseStationVariant.BLE)
                     {
-                        url1 = "https://" + bsi.Name + ".local" + (bsi.Port == 443 || bsi.Port == 1002 ? "" : ":" + bsi.Port);
-                        url = "https://" + bsi.IpAddress.ToString() + (bsi.Port == 443 || bsi.Port == 1002 ? "" : ":" + bsi.Port);
+                        url1 = "https://" + bsi.Name + ".local" + (bsi.Port == 443 || bsi.Port == EBSfinder.EBSfinder.DiscoveryPort ? "" : ":" + bsi.Port);
+                        url = "https://" + bsi.IpAddress.ToString() + (bsi.Port == 443 || bsi.Port == EBSfinder.EBSfinder.DiscoveryPort ? "" : ":" + bsi.Port);
                     }
                     else if (bsi.Variant == EslBaseStationVariant.EMULATOR)
                         url = "https://" + bsi.IpAddress.ToString() + ":" + bsi.Port;
