@@ -220,12 +220,12 @@ namespace Mivanix.EslControl
                 return;
             IDictionary<string, IService> serviceList = zeroconfHost.Services;
 
-            foreach (KeyValuePair<string,IService> services in serviceList)
+            foreach (KeyValuePair<string,IService> service in serviceList)
             {
                 // Each TXT property set becomes its own record. Sets without a "mac" key all share
                 // the key of a default MAC_Address.
-                IReadOnlyList<IReadOnlyDictionary<string, string>> l = services.Value.Properties;
-                foreach (IReadOnlyDictionary<string, string> le in l)
+                IReadOnlyList<IReadOnlyDictionary<string, string>> txtRecords = service.Value.Properties;
+                foreach (IReadOnlyDictionary<string, string> txtRecord in txtRecords)
                 {
                     MAC_Address mac = new MAC_Address();
                     string version = null;
@@ -234,10 +234,10 @@ namespace Mivanix.EslControl
                     UInt16 channel = 0;
                     UInt16 port = 443;
 
-                    foreach (string key in le.Keys)
+                    foreach (string key in txtRecord.Keys)
                     {
                         string value;
-                        if (!le.TryGetValue(key, out value))
+                        if (!txtRecord.TryGetValue(key, out value))
                             continue;
                         // Empty values are skipped so they leave the defaults (port 443, empty
                         // IDs) in place.
