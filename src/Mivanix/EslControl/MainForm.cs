@@ -112,7 +112,7 @@ namespace Mivanix.EslControl
             // "EBSFinder (1.2)".
             this.Text += " (" + Program.AssemblyVersion + ")";
             InitListView();
-            // The thread is only created here. Form1_Load starts it once the window handle exists,
+            // The thread is only created here. MainForm_Load starts it once the window handle exists,
             // which BeginInvoke needs.
             DiscoverThread = new Thread(new ThreadStart(DoDiscover)) { Name = "DiscoverThread" };
             lvwColumnSorter = new ListViewColumnSorter();
@@ -144,7 +144,7 @@ namespace Mivanix.EslControl
                 }
                 try
                 {
-                    // Sets the one-second refresh period. Interrupt from Form1_FormClosing wakes
+                    // Sets the one-second refresh period. Interrupt from MainForm_FormClosing wakes
                     // it early so the loop can see running == false.
                     Thread.Sleep(1000);
                 }
@@ -159,7 +159,7 @@ namespace Mivanix.EslControl
         /// <summary>
         ///  OnLoad
         /// </summary>
-        private void Form1_Load(object sender, EventArgs e)
+        private void MainForm_Load(object sender, EventArgs e)
         {
             EslNetworkController.Init();
             EslNetworkController.Start();
@@ -174,7 +174,7 @@ namespace Mivanix.EslControl
         /// <summary>
         ///  OnFormClosing
         /// </summary>
-        private void Form1_FormClosing(object sender, FormClosingEventArgs e)
+        private void MainForm_FormClosing(object sender, FormClosingEventArgs e)
         {
             try
             {
@@ -659,8 +659,8 @@ namespace Mivanix.EslControl
             this.Icon = ((System.Drawing.Icon)(resources.GetObject("$this.Icon")));
             this.Name = "MainForm";
             this.Text = "EBSFinder";
-            this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.Form1_FormClosing);
-            this.Load += new System.EventHandler(this.Form1_Load);
+            this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.MainForm_FormClosing);
+            this.Load += new System.EventHandler(this.MainForm_Load);
             ((System.ComponentModel.ISupportInitialize)(this.pictureBox1)).EndInit();
             this.ResumeLayout(false);
         }
