@@ -17,7 +17,7 @@ namespace EBSFinder.Tests
         public DiscoveryTests()
         {
             Harness.StartStandIn();
-            EBSDiscovery.SubnetMask = null;
+            EBSDiscovery.ScanRange = null;
             EBSDiscovery.Reset();
             EBSDiscovery.Start();
         }
@@ -79,7 +79,7 @@ namespace EBSFinder.Tests
         [Fact]
         public void RangeScanFindsTheStationBehindTheRouter()
         {
-            EBSDiscovery.SubnetMask = "10.77.3.15-25";
+            EBSDiscovery.ScanRange = "10.77.3.15-25";
             BasestationInfo ibm = Harness.WaitFor(IbmBehindRouter);
             Assert.Equal("10.77.3.20", ibm.IpAddress.ToString());
             Assert.Equal("IBM2.7", ibm.Version);
@@ -87,11 +87,11 @@ namespace EBSFinder.Tests
 
             // A tick that read the old value ends within two seconds of the change.
             DateTime changed = DateTime.Now;
-            EBSDiscovery.SubnetMask = "10.77.3.20";
+            EBSDiscovery.ScanRange = "10.77.3.20";
             Assert.NotNull(Harness.WaitFor(IbmBehindRouter, b => b.LastPoll > changed.AddSeconds(2)));
 
             changed = DateTime.Now;
-            EBSDiscovery.SubnetMask = "10.77.3.x";
+            EBSDiscovery.ScanRange = "10.77.3.x";
             Assert.NotNull(Harness.WaitFor(Ibu5, b => b.LastPoll > changed.AddSeconds(2)));
             ibm = Harness.WaitFor(IbmBehindRouter, seconds: 0);
             Assert.True(ibm.LastPoll < changed.AddSeconds(2));

@@ -18,7 +18,7 @@ namespace EBSFinder.Tests
 
         public MainFormTests()
         {
-            EBSDiscovery.SubnetMask = null;
+            EBSDiscovery.ScanRange = null;
             form = Harness.OpenForm();
             list = Harness.Field<ListViewEx>(form, "lvBaseStations");
         }

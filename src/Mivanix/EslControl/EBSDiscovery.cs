@@ -19,7 +19,7 @@ namespace Mivanix.EslControl
     {
         static Timer ServiceBrowserCheck = null;
         public static Dictionary<UInt64, BasestationInfo> DiscoveredList = new Dictionary<UInt64, BasestationInfo>();
-        public static string SubnetMask = null;
+        public static string ScanRange = null;
 
         public static void Reset ()
         {
@@ -92,14 +92,14 @@ namespace Mivanix.EslControl
                 List<EBSboardInfo> EbsList = EBSfinder.EBSfinder.Discover();
 
                 //
-                // scan a list of ip addresses, subnetmask could be 10.4.0.70-80 (range), or 10.4.0.70 (single ip address)
+                // scan a list of ip addresses, the scan range could be 10.4.0.70-80 (range), or 10.4.0.70 (single ip address)
                 //
-                if (SubnetMask != null)
+                if (ScanRange != null)
                 {
                     try
                     {
                         StringCollection ipAddrList = new StringCollection();
-                        string[] splitString = SubnetMask.Split('-');
+                        string[] splitString = ScanRange.Split('-');
                         IPAddress baseaddress = IPAddress.Parse(splitString[0]);
                         byte[] addr = baseaddress.GetAddressBytes();
 

@@ -23,7 +23,7 @@ namespace Mivanix.EslControl
             currentDomain.UnhandledException += new UnhandledExceptionEventHandler(GlobalUnhandledExceptionHandler);
             Application.ThreadException += GlobalThreadExceptionHandler;
             // The first argument is an address range to scan, e.g. "10.4.0.70-80", or one address.
-            if (args.Length > 0) EBSDiscovery.SubnetMask = args[0];
+            if (args.Length > 0) EBSDiscovery.ScanRange = args[0];
 
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
