@@ -69,9 +69,8 @@ namespace StationStandIn
             });
             foreach (Station s in stations.Where(s => s.EbsName.Length > 0))
             {
-                Station station = s;
-                station.Socket = new UdpClient(new IPEndPoint(s.Ip, DiscoveryPort));
-                Listen(station.Socket, (request, from) => AnswerEbs(station, request, from));
+                s.Socket = new UdpClient(new IPEndPoint(s.Ip, DiscoveryPort));
+                Listen(s.Socket, (request, from) => AnswerEbs(s, request, from));
             }
         }
 
